@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+using CodeStage.AntiCheat.ObscuredTypes;
+
+public class Gem : MonoBehaviour {
+	/// <summary>
+	/// Static event, so subscribers hear about every gem instance.
+	/// </summary>
+	public delegate void HitGemHandler(GameObject go);
+	public static event HitGemHandler HitGem;
+}
