@@ -81,7 +81,7 @@ public class CharacterPicker : MonoBehaviour
         GlobalManager.characterPicker = this;
         Camera.main.transparencySortMode = TransparencySortMode.Orthographic;
 
-        if (!MoPubAndroid.HasRewardedVideo("YOUR_REWARDED_AD_UNIT_ID")) {
+        if (!MoPubAndroid.HasRewardedVideo("YOUR_MOPUB_REWARDED_AD_UNIT_ID")) {
             OnRVAvailable(false);
         }
 
@@ -735,7 +735,7 @@ public class CharacterPicker : MonoBehaviour
 
         // Tells the reward handler which reward to grant after the video.
         ObscuredPrefs.SetString("adReward", "gems");
-        MoPubAndroid.ShowRewardedVideo("YOUR_REWARDED_AD_UNIT_ID");
+        MoPubAndroid.ShowRewardedVideo("YOUR_MOPUB_REWARDED_AD_UNIT_ID");
 
         if (FB.IsInitialized)
             FB.LogAppEvent("25crystals_shown");
@@ -755,7 +755,7 @@ public class CharacterPicker : MonoBehaviour
         buttonRVChar.SetActive(false);
 
         ObscuredPrefs.SetString("adReward", "RVChars");
-        MoPubAndroid.ShowRewardedVideo("YOUR_REWARDED_AD_UNIT_ID");
+        MoPubAndroid.ShowRewardedVideo("YOUR_MOPUB_REWARDED_AD_UNIT_ID");
 
         if (FB.IsInitialized)
             FB.LogAppEvent("unlock_rvcharacter_shown");
@@ -787,7 +787,7 @@ public class CharacterPicker : MonoBehaviour
             // loaded.
             buttonRVChar.SetActive(true);
             buttonRVChar.GetComponentInChildren<Text>().text = "" + ObscuredPrefs.GetInt("RVCharVideosWatched" + index) + "/3";
-            OnRVAvailable(MoPubAndroid.HasRewardedVideo("YOUR_REWARDED_AD_UNIT_ID"));
+            OnRVAvailable(MoPubAndroid.HasRewardedVideo("YOUR_MOPUB_REWARDED_AD_UNIT_ID"));
         }
 
         if (FB.IsInitialized)

@@ -8,4 +8,10 @@ public class Gem : MonoBehaviour {
 	/// </summary>
 	public delegate void HitGemHandler(GameObject go);
 	public static event HitGemHandler HitGem;
+
+	void OnTriggerEnter2D(Collider2D collider) {
+		if (collider.gameObject.layer == LayerMask.NameToLayer("Character") || collider.gameObject.layer == LayerMask.NameToLayer("hammer")) {
+			HitGem(gameObject);
+		}
+	}
 }

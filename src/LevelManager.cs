@@ -287,7 +287,7 @@ public class LevelManager : MonoBehaviour {
 			// After 1 second, a revive is offered only if none is used yet, the score beats half
 			// the best score, and a rewarded video is ready. The half uses integer division: best
 			// 41 gives 20, so 21 or more qualifies.
-			if(!secondChanceUsed && ObscuredPrefs.GetInt("score") > ObscuredPrefs.GetInt("bestScore")/2 && MoPubAndroid.HasRewardedVideo("YOUR_REWARDED_VIDEO_AD_UNIT_ID")) {
+			if(!secondChanceUsed && ObscuredPrefs.GetInt("score") > ObscuredPrefs.GetInt("bestScore")/2 && MoPubAndroid.HasRewardedVideo("YOUR_MOPUB_REWARDED_AD_UNIT_ID")) {
 				OfferSecondChance();
 			}else {
 				SendMessage("GameOver");

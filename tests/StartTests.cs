@@ -1,0 +1,40 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests : GameTest
+{
+    [Fact]
+    public void FirstLaunchOpensAnEndlessRoundOnTheTerrainPackets()
+    {
+        Program.Start();
+        Run("wait 1");
+        // The two pieces placed by hand, then every piece of the twelve packets.
+        Assert.Equal(2 + 12 * 8, Level.terrainContainer.transform.childCount);
+        Assert.Contains("GemsText: 50", ScreenText);
+        Assert.Contains("ButtonChars: Characters", ScreenText);
+        Assert.True(UI.tutorHand.activeSelf);
+
+        Run("click ButtonStart", "wait 1");
+        Assert.False(UI.logo.activeSelf);
+        Assert.False(UI.tutorHand.activeSelf);
+        Assert.Contains("ScoreText: 0", ScreenText);
+
+        Run("key Escape");
+        Assert.True(Player.quitRequested);
+    }
+
+    [Fact]
+    public void LaterLaunchShowsTheGemsTheFileKept()
+    {
+        Program.Start();
+        Run("wait 1", "hold 0.1", "click ButtonInstagram", "wait 2.5");
+        Assert.Contains("GemsText: 100", ScreenText);
+
+        Player.Reset();
+        Program.Start();
+        Run("wait 1");
+        Assert.Contains("GemsText: 100", ScreenText);
+        Assert.False(UI.tutorHand.activeSelf);
+        Assert.True(UI.logo.activeSelf);
+    }
+}
