@@ -115,7 +115,9 @@ public static class Assets
     {
         GameObject go = Player.Prefab("Gem");
         go.AddComponent<Gem>();
-        go.AddComponent<Rigidbody2D>().isKinematic = true;
+        var rb = go.AddComponent<Rigidbody2D>();
+        rb.isKinematic = true;
+        rb.mass = 0.2f;
         var c = go.AddComponent<CircleCollider2D>();
         c.radius = 0.3f;
         c.isTrigger = true;
@@ -205,7 +207,7 @@ public static class Assets
         poly.points = new[]
         {
             new Vector2(width, rise), new Vector2(width * 0.7f, rise * 0.9f), new Vector2(width * 0.3f, rise * 0.2f), new Vector2(0, 0),
-            new Vector2(0, -2), new Vector2(width * 0.3f, rise * 0.2f - 2), new Vector2(width * 0.7f, rise * 0.9f - 2), new Vector2(width, rise - 2),
+            new Vector2(0, -4), new Vector2(width * 0.3f, rise * 0.2f - 4), new Vector2(width * 0.7f, rise * 0.9f - 4), new Vector2(width, rise - 4),
         };
         go.AddComponent<MeshFilter>();
         go.AddComponent<MeshRenderer>();
@@ -309,6 +311,7 @@ public static class Assets
         GameObject fire = Make.Particles("Fire", go.transform, 2);
         fire.transform.localPosition = new Vector3(0, 1, 0);
         fire.layer = LayerMask.NameToLayer("volcano");
+        Make.Particles("Embers", fire.transform, 2).SetActive(true);
         var c = fire.AddComponent<CircleCollider2D>();
         c.radius = 1.2f;
         c.isTrigger = true;

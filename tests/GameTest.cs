@@ -40,6 +40,32 @@ public abstract class GameTest : IDisposable
 
     protected static string ScreenText { get { return string.Join("\n", TouchScreen.ScreenTexts()); } }
 
+    // The first piece of the course of the given type, or holding an object of the given name,
+    // and the piece `offset` places further on.
+    protected static TerrainPiece Piece(string what, int offset = 0)
+    {
+        Transform course = Level.terrainContainer.transform;
+        for (int i = 0; i < course.childCount; i++)
+        {
+            var piece = course.GetChild(i).GetComponent<TerrainPiece>();
+            if (piece == null) continue;
+            bool holds = piece.type.ToString() == what;
+            for (int k = 0; k < piece.transform.childCount; k++)
+                holds |= piece.transform.GetChild(k).name == what;
+            if (holds) return course.GetChild(i + offset).GetComponent<TerrainPiece>();
+        }
+        return null;
+    }
+
+    // Puts the climber, standing, on a piece's top edge (t from its low end at 0 to its top at 1),
+    // and lets the course around it show.
+    protected static void StandOn(TerrainPiece piece, float t)
+    {
+        Climber.body.transform.position = piece.transform.TransformPoint(Assets.Surface(piece, t));
+        Climber.ToDefState();
+        Run("wait 0.5");
+    }
+
     // The game as its start command opens it, with the round started.
     protected static void StartRound()
     {
