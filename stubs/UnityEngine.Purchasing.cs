@@ -90,7 +90,7 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(Product product)
             {
                 Console.WriteLine("[store] purchase " + product.definition.id);
-                Player.After(0.5f, () =>
+                Player.After(1, () =>
                 {
                     if (!approve)
                     {
@@ -107,7 +107,7 @@ namespace UnityEngine.Purchasing
             public void RestoreTransactions(Action<bool> callback)
             {
                 Console.WriteLine("[store] restore");
-                Player.After(0.5f, () =>
+                Player.After(1, () =>
                 {
                     foreach (Product p in products.all)
                         if (approve && owned.Contains(p.definition.id))
