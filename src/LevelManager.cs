@@ -566,6 +566,7 @@ public class LevelManager : MonoBehaviour {
 
 			//report for achievement
 			Achievements.ReportAchievement(0, ObscuredPrefs.GetInt("ach0")+1);
+			SendMessage("ReportEagles");
 			return;
 		}
 

@@ -32,7 +32,7 @@ public class SocialManager : MonoBehaviour {
 		Social.ReportProgress("ACHIEVEMENT_ID_HITS_3", hits/25f, (bool success) => {});
 	}
 	void ReportEagles(){
-		int eagles = ObscuredPrefs.GetInt("eaglesPunched");
+		int eagles = ObscuredPrefs.GetInt("ach0");
 		// These tiers finish at 5, 25 and 100 eagles. The icicle tiers below finish at 10, 50 and
 		// 150.
 		Social.ReportProgress("ACHIEVEMENT_ID_EAGLES_1", eagles*20, (bool success) => {});

@@ -19,7 +19,7 @@ namespace UnityEngine.Video
         public void Play()
         {
             playing = true;
-            Debug.Log("[video] playing " + url);
+            System.Console.WriteLine("[video] playing " + url);
         }
     }
 }
