@@ -141,7 +141,7 @@ public static class GamePlayScene
         start.transform.localPosition = new Vector3(-4, -0.2f, 0);
         GameObject sign = Make.Mesh("BestSign", start.transform, Color.white);
         sign.transform.localPosition = Assets.Surface(start, 0.2f);
-        sign.AddComponent<BestSign>().scoreText = Make.Object("Score", sign.transform, Vector3.up).AddComponent<TextMesh>();
+        sign.AddComponent<BestSign>().scoreText = Make.Object("BestSignScore", sign.transform, Vector3.up).AddComponent<TextMesh>();
         Make.Mesh("Camp", start.transform, Color.white).AddComponent<Camp>().transform.localPosition = Assets.Surface(start, 0.05f);
         GameObject shine = Make.Object("Shine", start.transform, Assets.Surface(start, 0.8f));
         shine.AddComponent<Shine>().shine = Make.Particles("Sparkle", shine.transform, 1).GetComponent<ParticleSystem>();
@@ -168,7 +168,9 @@ public static class GamePlayScene
         panels.offsetMax = new Vector2(0, -120);
 
         ui.logo = Make.Image("Logo", canvas).gameObject;
+        Make.Text("Logo", ui.logo.transform, "CLIMB");
         ui.tutorHand = Make.Image("TutorialHand", canvas).gameObject;
+        Make.Text("TutorialHand", ui.tutorHand.transform, "Hold to charge, release to strike");
         ui.tutorHand.SetActive(false);
         Text score = Make.Text("ScoreText", canvas, "0");
         score.gameObject.AddComponent<Animator>();

@@ -41,7 +41,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Vector2 && this == (Vector2)other; }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
-        public override string ToString() { return string.Format("({0:F2}, {1:F2})", x, y); }
     }
 
     public struct Vector3
@@ -90,7 +89,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Vector3 && this == (Vector3)other; }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
-        public override string ToString() { return string.Format("({0:F2}, {1:F2}, {2:F2})", x, y, z); }
     }
 
     public struct Quaternion
@@ -150,7 +148,7 @@ namespace UnityEngine
             return deg;
         }
 
-        public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+        internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
         internal static Quaternion LookRotation(Vector3 forward, Vector3 up)
         {
@@ -200,8 +198,6 @@ namespace UnityEngine
             Vector3 t = Vector3.Cross(u, v) * 2;
             return v + t * q.w + Vector3.Cross(u, t);
         }
-
-        public override string ToString() { return eulerAngles.ToString(); }
     }
 
     public struct Color
@@ -228,7 +224,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Color && this == (Color)other; }
         public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() ^ b.GetHashCode() ^ a.GetHashCode(); }
-        public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
     public struct Color32
@@ -237,8 +232,6 @@ namespace UnityEngine
         public byte g;
         public byte b;
         public byte a;
-
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
     }
 
     public struct Rect
@@ -258,10 +251,7 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        public Vector3 center;
         public Vector3 size;
-
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
     }
 
     public static class Mathf

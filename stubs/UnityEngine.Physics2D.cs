@@ -337,7 +337,7 @@ namespace UnityEngine
             get
             {
                 Prepare();
-                return new Bounds(new Vector3(box.x + box.width / 2, box.y + box.height / 2, 0), new Vector3(box.width, box.height, 0));
+                return new Bounds { size = new Vector3(box.width, box.height, 0) };
             }
         }
 

@@ -26,7 +26,7 @@ namespace UnityEngine
         static float fixedTime;
 
         public static string activeScene { get; private set; }
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
         // Exceptions thrown by the scripts' callbacks: the engine logs them and goes on.
         public static int exceptionCount { get; private set; }
         public static bool quitRequested { get; internal set; }
@@ -80,13 +80,13 @@ namespace UnityEngine
             timers.Add(new KeyValuePair<float, Action>(Time.realtimeSinceStartup + seconds, action));
         }
 
-        public static void Run(float seconds)
+        internal static void Run(float seconds)
         {
             int frames = Math.Max(1, (int)Math.Round(seconds * 60));
             for (int i = 0; i < frames && !quitRequested; i++) Frame();
         }
 
-        public static void Frame()
+        internal static void Frame()
         {
             frameCount++;
             Time.Advance(1f / 60);
@@ -388,9 +388,9 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None, Space, Escape, Return, Backspace }
+    public enum KeyCode { None, Space, Escape }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
@@ -555,7 +555,7 @@ namespace UnityEngine
             dirty = true;
         }
 
-        public static void Save()
+        static void Save()
         {
             var lines = new List<string>();
             foreach (var pair in Values)

@@ -10,13 +10,13 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum TransparencySortMode { Default, Perspective, Orthographic }
+    public enum TransparencySortMode { Default, Orthographic }
 
     public class Camera : Behaviour
     {
         internal static List<Camera> cameras = new List<Camera>();
 
-        public float fieldOfView = 60;
+        const float fieldOfView = 60;
         public TransparencySortMode transparencySortMode;
 
         internal override void Added() { cameras.Add(this); }
@@ -149,7 +149,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightShadows { None, Soft }
 
     public class Light : Behaviour
     {

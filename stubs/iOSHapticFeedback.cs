@@ -4,7 +4,7 @@ using System;
 
 public class iOSHapticFeedback
 {
-    public enum iOSFeedbackType { SelectionChange, ImpactLight, ImpactMedium, ImpactHeavy, Success, Warning, Failure, None }
+    public enum iOSFeedbackType { ImpactLight, ImpactMedium, ImpactHeavy }
 
     static iOSHapticFeedback instance = new iOSHapticFeedback();
 

@@ -22,11 +22,14 @@ public abstract class GameTest : IDisposable
         UnityEngine.Random.InitState(7);
     }
 
+    // No script throws along the way.
     public void Dispose()
     {
+        int exceptions = Player.exceptionCount;
         Player.Reset();
         Console.SetOut(console);
         if (Directory.Exists(data)) Directory.Delete(data, true);
+        Assert.Equal(0, exceptions);
     }
 
     protected static LevelManager Level { get { return Camera.main.GetComponent<LevelManager>(); } }
