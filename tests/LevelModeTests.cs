@@ -51,4 +51,17 @@ public class LevelModeTests : GameTest
         Run("click ButtonNextLevel", "wait 1.5");
         Assert.Equal(2 + 9, Pieces);
     }
+
+    [Fact]
+    public void FinishingTheLastLevelLeavesLevelMode()
+    {
+        GlobalManager.SetLevelMode(true);
+        ObscuredPrefs.SetInt("level", GlobalManager.maxLevel);
+        StartRound();
+        StandOn(Piece("FinishFlag(Clone)", -1), 0.8f);
+        Run("hold 0.5", "wait 3");
+        Assert.True(UI.panelComplete.activeSelf);
+        Assert.False(ObscuredPrefs.GetBool("levelMode"));
+        Assert.Equal(GlobalManager.maxLevel, ObscuredPrefs.GetInt("level"));
+    }
 }

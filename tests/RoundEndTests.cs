@@ -107,4 +107,14 @@ public class RoundEndTests : GameTest
         Assert.Contains("GemsText: " + (50 + GlobalManager.gemsReward), ScreenText);
         Assert.False(UI.buttonRewardedAd.activeSelf);
     }
+
+    [Fact]
+    public void SecondChanceIsNotOfferedAtHalfTheBestOrBelow()
+    {
+        ObscuredPrefs.SetInt("bestScore", 200);
+        StartRound();
+        ClimbAndFallOnSpikes();
+        Assert.False(Level.buttonSecondChance.activeSelf);
+        Assert.True(UI.panelEnd.activeSelf);
+    }
 }
