@@ -359,7 +359,6 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal string methodName;
         internal bool finished;
-        internal bool running;
         internal int resumeFrame;
         internal float resumeTime = -1;
         internal float resumeRealtime = -1;

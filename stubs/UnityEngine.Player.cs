@@ -328,7 +328,6 @@ namespace UnityEngine
 
         static void Step(Coroutine c)
         {
-            c.running = true;
             bool more;
             try
             {
@@ -339,7 +338,6 @@ namespace UnityEngine
                 LogException(e);
                 more = false;
             }
-            c.running = false;
             if (!more || c.finished)
             {
                 Finish(c);
