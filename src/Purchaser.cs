@@ -76,8 +76,9 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 		if (bought && productId == kProductIDNoAds) {
 			ObscuredPrefs.SetBool("noads", true);
 			GlobalManager.HideBanner();
-			Camera.main.GetComponent<UIManager>().bannerNoAds.SetActive(false);
-			Camera.main.GetComponent<UIManager>().OnPurchaseFinished();
+			UIManager ui = Camera.main.GetComponent<UIManager>();
+			ui.bannerNoAds.SetActive(false);
+			ui.OnPurchaseFinished();
 		}
 		if (productId != null && productId.StartsWith(kProductIDChar) && GlobalManager.characterPicker) {
 			GlobalManager.characterPicker.SendMessage("PurchaserCallback", bought ? productId : null);

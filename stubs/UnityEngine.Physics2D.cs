@@ -50,7 +50,7 @@ namespace UnityEngine
                 {
                     Collider2D a = active[i], b = active[k];
                     if (a.body == null && b.body == null) continue;
-                    if (a.body == b.body || Joined(a.body, b.body) || !a.box.Overlaps(b.box)) continue;
+                    if (!a.box.Overlaps(b.box) || a.body == b.body || Joined(a.body, b.body)) continue;
                     Vector2 normal;
                     float depth;
                     if (!Overlap(a, b, out normal, out depth)) continue;
