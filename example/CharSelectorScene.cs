@@ -21,11 +21,11 @@ public static class CharSelectorScene
         Transform canvas = Make.UI("Canvas", null).transform;
         picker.coinText = Make.Text("CoinText", canvas, "");
         picker.wheelTitle = Make.Text("WheelTitle", canvas, "");
-        picker.achText = Make.Text("AchievementText", canvas, "");
         picker.progressBar = Make.UI("AchievementProgress", canvas);
         picker.progressBar.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 20);
         Make.UI("Bar", picker.progressBar.transform).GetComponent<RectTransform>().sizeDelta = new Vector2(200, 20);
         Make.Text("ProgressText", picker.progressBar.transform, "");
+        picker.achText = Make.Text("AchievementText", picker.progressBar.transform, "");
 
         picker.buttonChoose = Button("ButtonChoose", canvas, "Choose", picker.OnChooseChar, picker, handlers).gameObject;
         picker.buttonBack = Button("ButtonBack", canvas, "Back", handlers.OnBack, picker, handlers).gameObject;

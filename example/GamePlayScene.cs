@@ -314,7 +314,8 @@ public static class GamePlayScene
 
     static void CrossPromo(Transform parent, UIManager ui)
     {
-        GameObject group = Make.UI("CrossPromo", parent);
+        // One level below the panel, so ButtonsAnimator leaves the group's shown state to CrossPromoPanel.
+        GameObject group = Make.UI("CrossPromo", Make.UI("CrossPromoHolder", parent).transform);
         var promo = group.AddComponent<CrossPromoPanel>();
         promo.squareGroup = Make.Button("ButtonSquare", group.transform, null, ui.OnCrossPromoTapped);
         promo.squareTitle = Make.Text("SquareTitle", group.transform, "");

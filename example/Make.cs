@@ -32,7 +32,9 @@ public static class Make
     public static GameObject Particles(string name, Transform parent, float duration)
     {
         GameObject go = Object(name, parent);
-        go.AddComponent<ParticleSystem>().duration = duration;
+        var particles = go.AddComponent<ParticleSystem>();
+        particles.duration = duration;
+        particles.stopAction = ParticleSystemStopAction.Disable;
         go.AddComponent<ParticleSystemRenderer>().material = new Material();
         go.SetActive(false);
         return go;

@@ -723,9 +723,9 @@ public class CharacterPicker : MonoBehaviour
 
     public void OnBuyCharacter()
     {
-        GlobalManager.purchaser.BuyChar(ObscuredPrefs.GetInt("buyCharIndex"));
         // Blocks input until PurchaserCallback hides the panel.
         busyPanel.SetActive(true);
+        GlobalManager.purchaser.BuyChar(ObscuredPrefs.GetInt("buyCharIndex"));
     }
 
     public void OnRewardedAd()

@@ -35,6 +35,7 @@ public class GlobalManager : MonoBehaviour {
 			instance = go.AddComponent<GlobalManager>();
 			sfx = go.AddComponent<SfxModule>();
 			purchaser = go.AddComponent<Purchaser>();
+			AudioListener.volume = ObscuredPrefs.GetFloat("vol");
 
 			GameObject gpc = new GameObject("GPCManager");
 			gpc.transform.parent = go.transform;

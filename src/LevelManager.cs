@@ -771,7 +771,8 @@ public class LevelManager : MonoBehaviour {
 			GlobalManager.SetLevelMode(false);
 		}
 		//set 0 to prevent gp achievement and make invisible best score banner in progress panel
-		ObscuredPrefs.SetInt("bestScore", 0);
+		//leaving level mode restores the endless best instead
+		ObscuredPrefs.SetInt("bestScore", ObscuredPrefs.GetBool("levelMode") ? 0 : ObscuredPrefs.GetInt("bestScoreEndless"));
 		ObscuredPrefs.SetInt("lastScore", 0);
 		ObscuredPrefs.SetInt("gamesPlayedScore", 0);
 

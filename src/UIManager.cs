@@ -324,8 +324,9 @@ public class UIManager : MonoBehaviour
 		yield return new WaitForSeconds(2);
 		panelComplete.SetActive(true);
 
-		// The title shows level minus one, so "level" is expected to hold the next level by now.
-		panelComplete.transform.GetChild(0).GetComponent<Text>().text = "Level " + (ObscuredPrefs.GetInt("level") - 1);
+		// The title shows level minus one, so "level" is expected to hold the next level by now. The
+		// last level leaves level mode instead and keeps its number.
+		panelComplete.transform.GetChild(0).GetComponent<Text>().text = "Level " + (ObscuredPrefs.GetInt("level") - (ObscuredPrefs.GetBool("levelMode") ? 1 : 0));
 
 		FadeIn();
 
@@ -1049,6 +1050,11 @@ public class UIManager : MonoBehaviour
 		// no feedback.
 		if (Int32.TryParse(button.GetComponentInChildren<InputField>().text, out levelText) && levelText > 0 && levelText <= GlobalManager.maxLevel)
 		{
+			// The endless best is kept, as in OnSwitchMode.
+			if (!ObscuredPrefs.GetBool("levelMode"))
+			{
+				ObscuredPrefs.SetInt("bestScoreEndless", ObscuredPrefs.GetInt("bestScore"));
+			}
 			GlobalManager.SetLevelMode(true);
 			ObscuredPrefs.SetInt("level", levelText);
 			ObscuredPrefs.SetInt("bestScore", 0);

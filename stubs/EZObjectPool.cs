@@ -8,14 +8,12 @@ namespace EZObjectPools
     public class EZObjectPool : MonoBehaviour
     {
         GameObject template;
-        bool autoResize;
         List<GameObject> objects = new List<GameObject>();
 
         public static EZObjectPool CreateObjectPool(GameObject template, string name, int size, bool autoResize, bool instantiateImmediate, bool shared)
         {
             var pool = new GameObject(name).AddComponent<EZObjectPool>();
             pool.template = template;
-            pool.autoResize = autoResize;
             for (int i = 0; i < size; i++) pool.AddObject();
             return pool;
         }
@@ -38,7 +36,6 @@ namespace EZObjectPools
                     obj = o;
                     break;
                 }
-            if (obj == null && autoResize) obj = AddObject();
             if (obj == null) return false;
             obj.transform.position = pos;
             obj.transform.rotation = rot;

@@ -3,7 +3,8 @@
 //   hold S      press in the lower screen, run S seconds, release
 //   press       press in the lower screen (one frame)     release   lift the finger (one frame)
 //   drag DX S   press mid-screen, move DX pixels sideways over S seconds, release
-//   click NAME  tap the active, interactable button on the object named NAME
+//   click NAME  tap the active, interactable button on the object named NAME: a touch in the top strip,
+//               lifted in the frame the button fires
 //   type NAME T put the text T in the input field on the object named NAME (the on-screen keyboard)
 //   key NAME    press and release a key (a KeyCode name, such as Escape or Space)
 //   wait S      run S seconds
@@ -106,6 +107,10 @@ namespace UnityEngine
 
         static void Click(string name)
         {
+            var at = new Vector3(Screen.width / 2, Screen.height * 0.95f, 0);
+            Input.SetTouch(true, at);
+            Player.Frame();
+            Input.SetTouch(false, at);
             List<Button> found = Find<Button>(name);
             string why = found.Count == 0 ? "there is no button named " + name : null;
             foreach (Button b in found)

@@ -341,10 +341,10 @@ namespace UnityEngine
             }
         }
 
-        public bool IsTouchingLayers(int layerMask = -1)
+        public bool IsTouchingLayers()
         {
             foreach (Collider2D c in contacts)
-                if (!c.destroyed && (layerMask & (1 << c.gameObject.layer)) != 0) return true;
+                if (!c.destroyed) return true;
             return false;
         }
 

@@ -593,7 +593,7 @@ namespace UnityEngine
 
     public static class LayerMask
     {
-        static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Character", "hammer", "Terrain", "eagle", "caveEntrance", "volcano", "avalanche", "gift" };
+        static readonly string[] layers = { "", "", "", "", "", "", "", "", "Character", "hammer", "Terrain", "eagle", "caveEntrance", "volcano", "avalanche", "gift" };
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(layers, layerName); }
     }

@@ -58,7 +58,7 @@ namespace UnityEngine
         public Material() { }
         public Material(Material source) { color = source.color; name = source.name; }
 
-        public bool HasProperty(string propertyName) { return propertyName == "_Color" || propertyName == "_TintColor"; }
+        public bool HasProperty(string propertyName) { return propertyName == "_Color"; }
 
         public void SetColor(string propertyName, Color value)
         {
@@ -240,13 +240,13 @@ namespace UnityEngine
     public enum ParticleSystemStopAction { None, Disable }
 
     // Plays when its object becomes active, for `duration` seconds; with the Disable stop action its
-    // object is turned off when it has played, as the scripts' particle systems are set up.
+    // object is turned off when it has played.
     public class ParticleSystem : Component
     {
         static List<ParticleSystem> playing = new List<ParticleSystem>();
 
-        public float duration = 1;
-        public ParticleSystemStopAction stopAction = ParticleSystemStopAction.Disable;
+        public float duration = 5;
+        public ParticleSystemStopAction stopAction;
         [NonSerialized] float endTime;
         [NonSerialized] bool wasActive;
         EmissionModule emissionModule = new EmissionModule { enabled = true };
@@ -257,8 +257,6 @@ namespace UnityEngine
         }
 
         public EmissionModule emission { get { return emissionModule; } }
-
-        public bool isPlaying { get { return playing.Contains(this); } }
 
         internal override void Refresh(bool active)
         {

@@ -6,10 +6,8 @@ namespace UnityEngine.Video
     {
         public string url;
         [System.NonSerialized] int preparedFrame = -1;
-        [System.NonSerialized] bool playing;
 
         public bool isPrepared { get { return preparedFrame >= 0 && Player.frameCount >= preparedFrame; } }
-        public bool isPlaying { get { return playing; } }
         public Texture texture { get { return isPrepared ? new Texture { width = 1, height = 1 } : null; } }
 
         public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
@@ -18,7 +16,6 @@ namespace UnityEngine.Video
 
         public void Play()
         {
-            playing = true;
             System.Console.WriteLine("[video] playing " + url);
         }
     }

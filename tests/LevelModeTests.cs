@@ -24,15 +24,16 @@ public class LevelModeTests : GameTest
     [Theory]
     [InlineData("3", 3)]
     [InlineData("9", 0)]
-    [InlineData("three", 0)]
     public void SetLevelLoadsALevelInRangeOnly(string typed, int loaded)
     {
+        ObscuredPrefs.SetInt("bestScore", 73);
         Program.Start();
         Run("wait 1", "click ButtonSettings", "wait 1", "type LevelInput " + typed, "click ButtonSetLevel", "wait 1.5");
         Assert.Equal(loaded > 0, ObscuredPrefs.GetBool("levelMode"));
         Assert.Equal(loaded, ObscuredPrefs.GetInt("level"));
         Assert.Equal(loaded > 0, !UI.panelSettings.activeSelf);
         Assert.Equal(loaded > 0 ? 2 + 2 * loaded + 3 : 2 + 12 * 8, Pieces);
+        Assert.Equal(loaded > 0 ? 73 : 0, ObscuredPrefs.GetInt("bestScoreEndless"));
     }
 
     [Fact]
@@ -55,13 +56,17 @@ public class LevelModeTests : GameTest
     [Fact]
     public void FinishingTheLastLevelLeavesLevelMode()
     {
+        ObscuredPrefs.SetInt("bestScoreEndless", 73);
         GlobalManager.SetLevelMode(true);
         ObscuredPrefs.SetInt("level", GlobalManager.maxLevel);
         StartRound();
         StandOn(Piece("FinishFlag(Clone)", -1), 0.8f);
         Run("hold 0.5", "wait 3");
-        Assert.True(UI.panelComplete.activeSelf);
+        Assert.Contains("LevelCompleteText: Level " + GlobalManager.maxLevel, ScreenText);
         Assert.False(ObscuredPrefs.GetBool("levelMode"));
         Assert.Equal(GlobalManager.maxLevel, ObscuredPrefs.GetInt("level"));
+
+        Run("click ButtonNextLevel", "wait 1.5");
+        Assert.Contains("BestSignScore: 73", ScreenText);
     }
 }

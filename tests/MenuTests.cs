@@ -31,13 +31,18 @@ public class MenuTests : GameTest
         Assert.False(Level.gameStarted);
         Assert.True(UI.panelStart.activeSelf);
         Assert.True(ObscuredPrefs.GetBool("noVibro"));
+
+        Player.Reset();
+        Program.Start();
+        Run("wait 1");
+        Assert.Equal(0, AudioListener.volume);
     }
 
     [Fact]
     public void InstagramThenFacebookEachGiveFiftyGemsOnce()
     {
         Program.Start();
-        Run("wait 1", "hold 0.1", "click ButtonInstagram", "wait 2.5");
+        Run("wait 1", "click ButtonInstagram", "wait 2.5");
         Assert.Contains("GemsText: 100", ScreenText);
         Assert.False(UI.buttonInsta);
 
@@ -117,6 +122,8 @@ public class MenuTests : GameTest
     {
         Program.Start();
         Run("wait 1");
+        Assert.False(UI.panelStart.GetComponentInChildren<CrossPromoPanel>());
+        Run("click ButtonSettings", "wait 1", "click ButtonCloseSettings", "wait 1");
         Assert.False(UI.panelStart.GetComponentInChildren<CrossPromoPanel>());
     }
 

@@ -41,4 +41,13 @@ public class PlayTests : GameTest
         Assert.Contains("GemsText: 51", ScreenText);
         Assert.False(gem);
     }
+
+    [Fact]
+    public void RotationDifferenceWrapsIntoHalfATurn()
+    {
+        var character = new GameObject().AddComponent<Character>();
+        Assert.Equal(30, character.CountRotationDiff(90, 60));
+        Assert.Equal(-150, character.CountRotationDiff(90, -120));
+        Assert.Equal(150, character.CountRotationDiff(-90, 120));
+    }
 }

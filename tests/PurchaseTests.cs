@@ -40,15 +40,15 @@ public class PurchaseTests : GameTest
     [Fact]
     public void CharacterBoughtForMoneyEndsUnpaid()
     {
+        // Character 11 is not in the store, which answers at once.
         Program.Start();
-        Run("wait 1", "click ButtonChars", "wait 1", "drag -300 0.5", "wait 2");
-        int selected = ObscuredPrefs.GetInt("buyCharIndex");
-        Assert.False(CharacterPicker.IsCharacterAvailable(selected));
+        Run("wait 1", "click ButtonChars", "wait 1", "drag 150 0.5", "wait 2");
+        Assert.Equal(11, ObscuredPrefs.GetInt("buyCharIndex"));
         Run("click ButtonBuyChar");
-        Assert.True(GlobalManager.characterPicker.busyPanel.activeSelf);
-        Run("wait 1.2");
         Assert.False(GlobalManager.characterPicker.busyPanel.activeSelf);
-        Assert.False(CharacterPicker.IsCharacterAvailable(selected));
+        Assert.False(CharacterPicker.IsCharacterAvailable(11));
+        Run("drag -60 0.3", "wait 2");
+        Assert.Equal(0, ObscuredPrefs.GetInt("buyCharIndex"));
     }
 
     [Fact]

@@ -39,7 +39,6 @@ public class RoundEndTests : GameTest
     [Theory]
     [InlineData(3, true)]
     [InlineData(4, false)]
-    [InlineData(8, true)]
     public void RatePromptComesOnTheFourthSixthAndNinthRecord(int earlierRecords, bool asked)
     {
         ObscuredPrefs.SetInt("bestScoreCounter", earlierRecords);

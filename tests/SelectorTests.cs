@@ -49,6 +49,7 @@ public class SelectorTests : GameTest
 
         Run("click ButtonPrev", "wait 1");
         Assert.Contains("WheelTitle: Classic climbers", ScreenText);
+        Assert.DoesNotContain("AchievementText", ScreenText);
     }
 
     [Fact]

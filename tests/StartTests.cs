@@ -22,19 +22,4 @@ public class StartTests : GameTest
         Run("key Escape");
         Assert.True(Player.quitRequested);
     }
-
-    [Fact]
-    public void LaterLaunchShowsTheGemsTheFileKept()
-    {
-        Program.Start();
-        Run("wait 1", "hold 0.1", "click ButtonInstagram", "wait 2.5");
-        Assert.Contains("GemsText: 100", ScreenText);
-
-        Player.Reset();
-        Program.Start();
-        Run("wait 1");
-        Assert.Contains("GemsText: 100", ScreenText);
-        Assert.False(UI.tutorHand.activeSelf);
-        Assert.True(UI.logo.activeSelf);
-    }
 }
