@@ -369,14 +369,17 @@ public class Character : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// ToDefState must run before restoring the pose, because it re-places the hammer relative to
+	/// ToDefState must run after restoring the pose, because it re-places the hammer relative to
 	/// the body.
 	/// </summary>
 	public void Revive() {
 		GetComponentInChildren<BoxCollider2D> ().isTrigger = true;
-		ToDefState ();
+		// An avalanche carries the dead body off on its own layer and with less weight; both go back.
+		body.layer = LayerMask.NameToLayer ("Character");
+		body.GetComponent<Rigidbody2D> ().gravityScale = 1;
 		body.transform.position = this.lastPosition;
 		body.transform.rotation = this.lastRotation;
+		ToDefState ();
 		body.GetComponentInChildren<Animator> ().SetTrigger ("default");
 		Camera.main.GetComponent<CameraManager> ().mainCharacter = body;
 	}

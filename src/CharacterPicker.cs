@@ -509,8 +509,9 @@ public class CharacterPicker : MonoBehaviour
         // wheel showing the roulette button.
         for (int i = 0; i < totalChars[activeWheel]; i++)
         {
-            // Indices 4, 6 and 8 are the same as RVChars, so the roulette never lands on them.
-            if (!IsCharacterAvailable(i) && i != 4 && i != 6 && i != 8)
+            // Indices 4, 6 and 8 are the same as RVChars, so the roulette never lands on them while
+            // videos unlock them.
+            if (!IsCharacterAvailable(i) && (!ObscuredPrefs.GetBool("config_RVUsers") || (i != 4 && i != 6 && i != 8)))
             {
                 lockedChars.Add(i);
             }
@@ -519,6 +520,8 @@ public class CharacterPicker : MonoBehaviour
         // Random.Range with ints excludes the upper bound. It needs at least one locked candidate;
         // the roulette button is shown only while such candidates exist.
         int charToUnlock = lockedChars[UnityEngine.Random.Range(0, lockedChars.Count)];
+        // Unlocked with the charge, so leaving the selector during the wait keeps the prize.
+        makeCharacterAvailable(charToUnlock);
 
         // The 1 s wait lets the tween bring the target to the front so Update selects it.
         // ShowCharacter and currentCharacter below rely on selectedCharacter being that character
@@ -528,7 +531,6 @@ public class CharacterPicker : MonoBehaviour
         yield return new WaitForSeconds(1.0f);
 
 
-        makeCharacterAvailable(charToUnlock);
         ShowCharacter(selectedCharacter[activeWheel]);
 
         ObscuredPrefs.SetInt("currentCharacter", characters.IndexOf(selectedCharacter[activeWheel]));
@@ -611,7 +613,10 @@ public class CharacterPicker : MonoBehaviour
         // its entries stay null until Start fills them.
         if (wheels[activeWheel] != null)
         {
-            wheels[activeWheel].transform.eulerAngles = new Vector3(0f, Mathf.PI * 2 / totalChars[activeWheel] * 180 / Mathf.PI * (ObscuredPrefs.GetInt("currentCharacter")), 0f);
+            // The saved global index less the characters of the wheels before, as in Start.
+            int charNum = ObscuredPrefs.GetInt("currentCharacter");
+            for (int j = 0; j < activeWheel; j++) charNum -= totalChars[j];
+            wheels[activeWheel].transform.eulerAngles = new Vector3(0f, Mathf.PI * 2 / totalChars[activeWheel] * 180 / Mathf.PI * (charNum), 0f);
         }
 
         int RVcharsCount = ObscuredPrefs.GetBool("config_RVUsers") ? RVChars.Length : 0;
@@ -796,6 +801,8 @@ public class CharacterPicker : MonoBehaviour
 
     public void OnNext()
     {
+        // The roulette turns the first wheel and chooses from it, so the wheel stays until it ends.
+        if (isRoulette) return;
         buttonPrev.interactable = true;
         // With two wheels, Next always lands on the last one and Prev on the first.
         buttonNext.interactable = false;
@@ -811,6 +818,7 @@ public class CharacterPicker : MonoBehaviour
 
     public void OnPrev()
     {
+        if (isRoulette) return;
         activeWheel--;
         buttonPrev.interactable = false;
         buttonNext.interactable = true;

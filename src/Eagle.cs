@@ -16,7 +16,9 @@ public class Eagle : MonoBehaviour {
     }
 	public void Kill()
     {
-        // Disabled first so a dying eagle cannot trigger another attack.
+        // Disabled first so a dying eagle cannot trigger another attack; a pending re-enable from
+        // an attack is cancelled too.
+        LeanTween.cancel(gameObject);
         EnableColliders(false);
         GetComponent<Animator>().SetTrigger("kill");
     }

@@ -53,7 +53,8 @@ public class LetterChallenge : MonoBehaviour {
         yellowText.text = newStr;
 
         if (ObscuredPrefs.GetInt("letterUnlocked") == word.Length) {
-            ObscuredPrefs.SetInt("wordUnlocked", ObscuredPrefs.GetInt("wordUnlocked") + 1);
+            // After the last word the words start again from the first.
+            ObscuredPrefs.SetInt("wordUnlocked", (ObscuredPrefs.GetInt("wordUnlocked") + 1) % GlobalManager.GetInstance().words.Length);
             // Resetting to 0 makes the next OnEnable show the new word with no letters filled in.
             ObscuredPrefs.SetInt("letterUnlocked", 0);
             ShowUnlockWord();
@@ -91,7 +92,9 @@ public class LetterChallenge : MonoBehaviour {
     IEnumerator UnlockWordRoutine() {        
         // Each gem is worth 10, so a reward of 50 spawns gems at i = 0, 10, 20, 30, 40: five gems,
         // 50 in all.
-        for(int i=0; i<GlobalManager.GetInstance().wordReward[GlobalManager.GetInstance().words[ObscuredPrefs.GetInt("wordUnlocked")].Length]; i+=10) {
+        // wordUnlocked already points at the next word, so the completed word is the one before it.
+        string[] words = GlobalManager.GetInstance().words;
+        for(int i=0; i<GlobalManager.GetInstance().wordReward[words[(ObscuredPrefs.GetInt("wordUnlocked") + words.Length - 1) % words.Length].Length]; i+=10) {
             GameObject gem = (GameObject) Instantiate(Resources.Load("Gem"));
             // Only the prefab's visuals are wanted, so its Gem component is removed from this
             // copy.

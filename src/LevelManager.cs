@@ -430,7 +430,8 @@ public class LevelManager : MonoBehaviour {
 			return;
 		}
 
-		if(ObscuredPrefs.GetBool("levelMode") && collision.collider.GetComponentInChildren<FinishFlag>()) {
+		// OnFinish ends the round, so only the first contact with the finish piece finishes.
+		if(gameStarted && ObscuredPrefs.GetBool("levelMode") && collision.collider.GetComponentInChildren<FinishFlag>()) {
 			StartCoroutine("OnFinish");
 		}
 
@@ -452,9 +453,9 @@ public class LevelManager : MonoBehaviour {
 					if(ice != null) {
 						ice.Destroy(); //call ice break animation;
 						GlobalManager.sfx.PlaySound("iceBreaks"); //ice break
-						// Kills only if the character still stands on this ice or on its direct
-						// child.
-						if(character.currentSurface == ice.gameObject || character.currentSurface.transform.parent.gameObject == ice.gameObject) {
+						// Kills only a living character that still stands on this ice or on its
+						// direct child.
+						if(character.state != State.Dead && character.currentSurface && (character.currentSurface == ice.gameObject || character.currentSurface.transform.parent.gameObject == ice.gameObject)) {
 							LeanTween.delayedCall(0.56f, ()=> {
 								GlobalManager.sfx.PlaySound(currentChar+"scream"); //fall
 							});
@@ -727,7 +728,7 @@ public class LevelManager : MonoBehaviour {
 			ObscuredPrefs.SetInt("iciclesDestroyed", ObscuredPrefs.GetInt("iciclesDestroyed")+1);
 			SendMessage("ReportIcicles");
 		}else if(collider.gameObject.layer == LayerMask.NameToLayer("Character")) {
-			HandleDie();
+			if(character.state != State.Dead) { HandleDie(); }
 			GlobalManager.sfx.PlaySound("hitIcicleGround"); //oops!
 			GlobalManager.sfx.PlaySound(""+currentChar+"charOugh"); //oops!
 			DestroyIcicle(icicle);

@@ -56,9 +56,9 @@ public class TerrainManager : MonoBehaviour {
 
     public void AddTerrainPacket(GameObject packet) {
         // The loop ends only because each child leaves the packet: a piece leaves when
-        // AddTerrainPiece moves it onto the previous segment's parent, and any other child is
-        // moved out here first, since Destroy takes effect only at frame end and would not lower
-        // childCount.
+        // AddTerrainPiece moves it onto the previous segment's parent (onto this manager for the
+        // first segment), and any other child is moved out here first, since Destroy takes effect
+        // only at frame end and would not lower childCount.
         while (packet.transform.childCount > 0) {
             var instTerrain = packet.transform.GetChild(0).GetComponent<TerrainPiece>();
             if (instTerrain != null)
@@ -87,6 +87,8 @@ public class TerrainManager : MonoBehaviour {
             InverseTransformPoint(lastPiece.transform.TransformPoint(lastPiece.collider.points[lastPiece.collider.points.Length - 1]));
             // The points getter hands back a copy, so the edited array has to be assigned back.
             piece.collider.points = points;
+        } else {
+            piece.transform.parent = transform;
         }
 
         terrainSegments.Add(piece);

@@ -6,6 +6,7 @@ using DentedPixel;
 /// The first half of the collider outline is read as the top edge running downhill, the second half
 /// as the underside coming back.
 /// </summary>
+[ExecuteInEditMode]
 public class TerrainPiece : MonoBehaviour
 {
     public Material[] materials;

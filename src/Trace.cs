@@ -11,6 +11,7 @@ public class Trace : MonoBehaviour {
     private int frameCounter=0;
     private Vector3 prevCirclePos = new Vector3();
     private Vector3 circlePos = new Vector3();
+    private Vector3 dirLeftNorm = new Vector3();
     private int verticesCount = 40;
     private float thinningCoef = -0.04f;
     public Color32 color;
@@ -91,7 +92,9 @@ public class Trace : MonoBehaviour {
                 var dir = circlePos - prevCirclePos;
                 // Perpendicular to motion; the outer edge sits 0.8 to its right.
                 var dirLeft = new Vector3(-dir.y, dir.x, 0);
-                var dirLeftNorm = dirLeft.normalized;
+                // A ball that stays still keeps the last direction, so the head keeps its width.
+                if (dirLeft != Vector3.zero)
+                    dirLeftNorm = dirLeft.normalized;
                 vertices[0] = new Vector3(circlePos.x, circlePos.y, zPos);
                 vertices[1] = new Vector3(
                     circlePos.x - dirLeftNorm.x * height,
@@ -103,7 +106,7 @@ public class Trace : MonoBehaviour {
                 {
                     // Spreads v over the pairs that moved. With count 10, pairs 0–10 run from 0 to
                     // 1 and the rest clamp at 1.
-                    float value = 1f/count*i/2;
+                    float value = i == 0 ? 0 : 1f/count*i/2;
                     if (value > 1) value = 1;
                     uvs[i] = new Vector2(1, value);
                     uvs[i + 1] = new Vector2(0, value);

@@ -583,6 +583,12 @@ public class UIManager : MonoBehaviour
 		GetComponent<LevelManager>().enabled = true;
 
 		bool gameStarted = GetComponent<LevelManager>().gameStarted;
+		// The settings may have stopped the score's fade-in at the start of the round.
+		if (gameStarted)
+		{
+			FadeGO(scoreText, 1, 0.5f);
+			FadeGO(progressBar, 1, 0.5f);
+		}
 		panelStart.SetActive(!gameStarted);
 		logo.SetActive(!gameStarted);
 		logo.GetComponent<Image>().color = Color.white;
@@ -655,10 +661,10 @@ public class UIManager : MonoBehaviour
 	public void OnCollectGift(int amount)
 	{
 
-		// Images whose parent is the close button keep their alpha. Everything else is dimmed by
-		// 0.6.
+		// The close button's own image keeps its alpha, as GiftFlow leaves it when restoring.
+		// Everything else is dimmed by 0.6.
 		foreach (Image im in panelGift.GetComponentsInChildren<Image>())
-			if (im.transform.parent.gameObject != buttonCloseGift)
+			if (im.gameObject != buttonCloseGift)
 				im.color -= new Color(0, 0, 0, 0.6f);
 
 		foreach (Text t in panelGift.GetComponentsInChildren<Text>())

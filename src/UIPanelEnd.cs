@@ -74,6 +74,8 @@ public class UIPanelEnd : MonoBehaviour
 
     public void HideNotifications()
     {
+        // Both routines step the same index, so the show routine must not run on.
+        StopCoroutine("ShowNotificationsRoutine");
         notifIndex = 0;
         activeNotifIndex = 0;
         StartCoroutine("HideNotificationsRoutine");

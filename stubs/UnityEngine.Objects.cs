@@ -14,6 +14,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
 
+    // There is no editor here, so a script marked to run in edit mode runs in play mode only.
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ExecuteInEditMode : Attribute { }
+
     [AttributeUsage(AttributeTargets.Method)]
     public class ContextMenu : Attribute
     {

@@ -36,6 +36,28 @@ public class HazardTests : GameTest
     }
 
     [Fact]
+    public void IceThatBreaksUnderAFlightHurtsNobody()
+    {
+        StartRound();
+        StandOn(Piece("BreakingIce"), 0.1f);
+        Run("hold 0.2", "wait 4.6", "hold 0.4", "wait 1");
+        Assert.Equal(State.Idle, Climber.state);
+    }
+
+    // Killed on the ice by an icicle, the climber is not killed again when the ice breaks.
+    [Fact]
+    public void IceThatBreaksUnderTheDeadClimberLeavesTheSecondChanceOpen()
+    {
+        StartRound();
+        StandOn(Piece("BreakingIce"), 0.1f);
+        Run("hold 0.2", "wait 2");
+        Object.Instantiate(Level.prefabIcicle).transform.position = Climber.body.transform.position;
+        Run("wait 5");
+        Assert.True(Level.buttonSecondChance.activeSelf);
+        Assert.False(UI.panelEnd.activeSelf);
+    }
+
+    [Fact]
     public void IcicleThatReachesTheGroundCountsAsAvoided()
     {
         StartRound();

@@ -49,6 +49,14 @@ public class LevelModeTests : GameTest
         Assert.Contains("GemsText: 60", ScreenText);
         Assert.Equal(3, ObscuredPrefs.GetInt("level"));
 
+        // Touching the finish piece again finishes nothing more.
+        Climber.body.transform.position += Vector3.up * 3;
+        Run("wait 0.5");
+        StandOn(Piece("FinishFlag(Clone)"), 0.5f);
+        Run("wait 3");
+        Assert.Contains("GemsText: 60", ScreenText);
+        Assert.Equal(3, ObscuredPrefs.GetInt("level"));
+
         Run("click ButtonNextLevel", "wait 1.5");
         Assert.Equal(2 + 9, Pieces);
     }

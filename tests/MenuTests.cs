@@ -23,6 +23,8 @@ public class MenuTests : GameTest
 
         Run("click ButtonCloseSettings", "wait 1");
         Assert.False(UI.panelSettings.activeSelf);
+        // The score, still fading in when the settings opened, shows in full again.
+        Assert.Equal(1, UI.scoreText.GetComponent<UnityEngine.UI.Text>().color.a);
         Assert.Equal(1, Time.timeScale);
         Assert.False(UI.GetComponent<SuperBlur.SuperBlur>().enabled);
         Assert.True(Level.enabled);

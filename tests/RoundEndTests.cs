@@ -69,7 +69,11 @@ public class RoundEndTests : GameTest
         Assert.True(Level.buttonSecondChance.activeSelf);
         Assert.False(UI.panelEnd.activeSelf);
 
-        Run("click ButtonSecondChance", "wait 1");
+        Run("click ButtonSecondChance");
+        // The hammer hangs on the revived body's line to (-0.1, 0.4), not toward where it lay dead.
+        Vector3 held = Climber.body.transform.InverseTransformPoint(Climber.hammer.transform.position);
+        Assert.True(Vector3.Distance(held.normalized, new Vector3(-0.1f, 0.4f, 0).normalized) < 0.1f);
+        Run("wait 1");
         Assert.Equal(State.Idle, Climber.state);
         Assert.True(Vector3.Distance(stood, Climber.body.transform.position) < 0.1f);
         Assert.False(Level.buttonSecondChance.activeSelf);
@@ -84,6 +88,18 @@ public class RoundEndTests : GameTest
         Assert.True(UI.panelEnd.activeSelf);
     }
 
+    // Carried off by an avalanche, the climber comes back as it was: on its own layer and weight.
+    [Fact]
+    public void SecondChanceAfterAnAvalancheRevivesTheClimberAsItWas()
+    {
+        StartRound();
+        StandOn(Piece("Avalanche", -1), 0.8f);
+        Run("hold 0.4", "wait 4", "click ButtonSecondChance", "wait 2");
+        Assert.Equal(State.Idle, Climber.state);
+        Assert.Equal(LayerMask.NameToLayer("Character"), Climber.body.layer);
+        Assert.Equal(1, Climber.body.GetComponent<Rigidbody2D>().gravityScale);
+    }
+
     [Fact]
     public void UnansweredSecondChanceRunsOutAndEndsTheRound()
     {
@@ -93,6 +109,19 @@ public class RoundEndTests : GameTest
         Run("wait 6");
         Assert.False(Level.buttonSecondChance.activeSelf);
         Assert.True(UI.panelEnd.activeSelf);
+    }
+
+    [Fact]
+    public void IcicleOnTheDeadClimberLeavesTheSecondChanceOpen()
+    {
+        StartRound();
+        ClimbAndFallOnSpikes();
+        Assert.True(Level.buttonSecondChance.activeSelf);
+        // An icicle reaches the dead climber.
+        Object.Instantiate(Level.prefabIcicle).transform.position = Climber.body.transform.position;
+        Run("wait 2");
+        Assert.True(Level.buttonSecondChance.activeSelf);
+        Assert.False(UI.panelEnd.activeSelf);
     }
 
     [Fact]

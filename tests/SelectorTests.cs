@@ -77,12 +77,37 @@ public class SelectorTests : GameTest
     [Fact]
     public void RouletteUnlocksARandomLockedCharacterThatIsNoVideoCharacter()
     {
+        ObscuredPrefs.SetBool("config_RVUsers", true);
         OpenSelector(250);
         Run("click ButtonRoulette", "wait 4");
         int[] unlocked = Enumerable.Range(1, 11).Where(CharacterPicker.IsCharacterAvailable).ToArray();
         Assert.Single(unlocked);
         Assert.DoesNotContain(unlocked[0], new[] { 4, 6, 8 });
         Assert.Equal(unlocked[0], ObscuredPrefs.GetInt("currentCharacter"));
+        Assert.Contains("CoinText: 50", ScreenText);
+    }
+
+    // Tapped away from while it turns, the roulette keeps its prize and chooses no locked character.
+    [Theory]
+    [InlineData("ButtonNext")]
+    [InlineData("ButtonBack")]
+    public void TappingAwayDuringTheRouletteKeepsItsPrize(string button)
+    {
+        OpenSelector(250);
+        Run("click ButtonRoulette", "click " + button, "wait 4");
+        Assert.Single(Enumerable.Range(1, 11), CharacterPicker.IsCharacterAvailable);
+        Assert.True(CharacterPicker.IsCharacterAvailable(ObscuredPrefs.GetInt("currentCharacter")));
+        Assert.Equal(50, ObscuredPrefs.GetInt("gems"));
+    }
+
+    // Without video unlocks, characters 4, 6 and 8 are bought like the others.
+    [Fact]
+    public void RouletteWithoutVideoUnlocksLandsOnTheCharactersVideosWouldUnlock()
+    {
+        ObscuredPrefs.SetString("characters", "111101010111" + new string('0', 21));
+        OpenSelector(250);
+        Run("click ButtonRoulette", "wait 4");
+        Assert.Single(new[] { 4, 6, 8 }, CharacterPicker.IsCharacterAvailable);
         Assert.Contains("CoinText: 50", ScreenText);
     }
 

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -21,5 +22,15 @@ public class StartTests : GameTest
 
         Run("key Escape");
         Assert.True(Player.quitRequested);
+    }
+
+    [Fact]
+    public void PacketOnACourseWithNoPiecesYetMovesEveryPieceOntoTheCourse()
+    {
+        Program.Start();
+        var course = new GameObject("Course").AddComponent<TerrainManager>();
+        var packet = (GameObject)Object.Instantiate(Resources.Load("eLevel1"));
+        Assert.True(Task.Run(() => course.AddTerrainPacket(packet)).Wait(5000));
+        Assert.Equal(2, course.transform.childCount);
     }
 }

@@ -26,19 +26,21 @@ public class WordTests : GameTest
     [Fact]
     public void LastLetterCompletesTheWordAndPaysItsReward()
     {
-        ObscuredPrefs.SetInt("letterUnlocked", 3);
+        // The last word, SHERPA, pays by its own length, and the words start again from SNOW.
+        ObscuredPrefs.SetInt("wordUnlocked", GlobalManager.GetInstance().words.Length - 1);
+        ObscuredPrefs.SetInt("letterUnlocked", 5);
         StartRound();
         TakeTheLetter();
         Run("wait 2");
-        Assert.Contains("Word: SNOW", ScreenText);
+        Assert.Contains("Word: SHERPA", ScreenText);
         Run("wait 3");
-        Assert.Equal(1, ObscuredPrefs.GetInt("wordUnlocked"));
+        Assert.Equal(0, ObscuredPrefs.GetInt("wordUnlocked"));
         Assert.Equal(0, ObscuredPrefs.GetInt("letterUnlocked"));
-        Assert.Contains("GemsText: " + (50 + GlobalManager.GetInstance().wordReward[4]), ScreenText);
+        Assert.Contains("GemsText: " + (50 + GlobalManager.GetInstance().wordReward[6]), ScreenText);
 
         ObscuredPrefs.SetLong("lastWordTime", 0);
         Run("click ButtonSettings", "wait 1", "click ButtonHome", "wait 1.5");
-        Assert.Contains("WordShadow: PEAK", ScreenText);
-        Assert.DoesNotContain("Word: P", ScreenText);
+        Assert.Contains("WordShadow: SNOW", ScreenText);
+        Assert.DoesNotContain("Word: S", ScreenText);
     }
 }
