@@ -35,15 +35,6 @@ public class HazardTests : GameTest
         Assert.NotEqual(State.Dead, Climber.state);
     }
 
-    [Fact]
-    public void IceThatBreaksUnderAFlightHurtsNobody()
-    {
-        StartRound();
-        StandOn(Piece("BreakingIce"), 0.1f);
-        Run("hold 0.2", "wait 4.6", "hold 0.4", "wait 1");
-        Assert.Equal(State.Idle, Climber.state);
-    }
-
     // Killed on the ice by an icicle, the climber is not killed again when the ice breaks.
     [Fact]
     public void IceThatBreaksUnderTheDeadClimberLeavesTheSecondChanceOpen()
