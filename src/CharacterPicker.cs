@@ -509,9 +509,9 @@ public class CharacterPicker : MonoBehaviour
         // wheel showing the roulette button.
         for (int i = 0; i < totalChars[activeWheel]; i++)
         {
-            // Indices 4, 6 and 8 are the same as RVChars, so the roulette never lands on them while
-            // videos unlock them.
-            if (!IsCharacterAvailable(i) && (!ObscuredPrefs.GetBool("config_RVUsers") || (i != 4 && i != 6 && i != 8)))
+            // The roulette never lands on RVChars while videos unlock them, the rule SelectCharacter
+            // uses for its buttons.
+            if (!IsCharacterAvailable(i) && !(ObscuredPrefs.GetBool("config_RVUsers") && Array.IndexOf(RVChars, i) > -1))
             {
                 lockedChars.Add(i);
             }
